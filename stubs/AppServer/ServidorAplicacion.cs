@@ -11,6 +11,8 @@ using KCoPcoenBD.ServiceReference;
 
 namespace AppServer
 {
+    // Under Mono a FaultException reaches the client with its own reason only when exception details
+    // are included in faults.
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorAplicacion : IKCoPcoenWCF
     {
