@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 
 using AppServer;
-using KCoPcoenBD;
 using Xunit;
 
 namespace KCoPcoenBD.Tests

@@ -24,8 +24,7 @@ namespace AppServer
         public static void Main(string[] args)
         {
             int puerto = args.Length > 0 ? int.Parse(args[0]) : 8523;
-            Abrir(puerto);
-            Console.WriteLine("AppServer en net.tcp://localhost:" + puerto + "/IKCoPcoenWCF");
+            Console.WriteLine("AppServer en " + Abrir(puerto).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
