@@ -311,13 +311,13 @@ namespace KCoPcoenBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -562,8 +562,8 @@ namespace KCoPcoenBD
             // before any other call.
             Set_Appserver(g_valueA, g_valueB);
             // This nested ProgramLogin call catches communication and timeout errors itself and
-            // returns 0, so a second network failure does not throw here; the caller's retry then
-            // runs on the new channel anyway.
+            // returns 1, so a second network failure throws here with its reason, as a failed
+            // login does.
             if ((ProgramLogin(g_data_in, out g_data_out, out g_Txterror)) == 1)
                 throw new COMException(g_Txterror);
         }

@@ -77,7 +77,7 @@ namespace KCoPcoenBD.Tests
             Assert.Equal("Falta la clave", error);
 
             host.Close();
-            Assert.Equal(0, Ingresar("secreta", out salida, out error));
+            Assert.Equal(1, Ingresar("secreta", out salida, out error));
             Assert.Equal(0, salida);
             Assert.NotEmpty(error);
         }
