@@ -575,8 +575,8 @@ namespace KCoPcoenBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Any previous channel is replaced here and is not closed, so only the latest channel
-            // is released in Dispose.
+            // Any previous channel is released, as in Dispose, before it is replaced.
+            Dispose();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKCoPcoenWCF>(valueA, valueB).Channel;
         }
 
