@@ -42,8 +42,8 @@ namespace KCoPcoenBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -560,7 +560,7 @@ namespace KCoPcoenBD
             // A fresh channel is needed because the contract requires a session; once the old
             // channel fails it cannot be reused, and the new session has to be logged in again
             // before any other call.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // This nested ProgramLogin call catches communication and timeout errors itself and
             // returns 1, so a second network failure throws here with its reason, as a failed
             // login does.
@@ -573,8 +573,8 @@ namespace KCoPcoenBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = valueA;
+            g_puerto = valueB;
             // Any previous channel is released, as in Dispose, before it is replaced.
             Dispose();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKCoPcoenWCF>(valueA, valueB).Channel;
