@@ -451,9 +451,7 @@ namespace KCoPcoenBD
             {
                 object[] ipDataIN = (object[])pDataIN;
              
-                int returnValue = com.GenerarRMT(ipDataIN);
-
-                return returnValue;
+                return com.GenerarRMT(ipDataIN);
             }
             catch (FaultException e)
             {
