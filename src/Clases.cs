@@ -522,27 +522,25 @@ namespace KCoPcoenBD
                 // so a second failure is not wrapped in a COMException.
                 InicializaServer();
 
-                object[] ipDataIN2, opDataOUT2;
-                ipDataIN2 = (object[])pDataIN;
+                ipDataIN = (object[])pDataIN;
 
-                int result2 = com.EjecutarSQL(ipDataIN2, out opDataOUT2, out pStError);
+                result = com.EjecutarSQL(ipDataIN, out opDataOUT, out pStError);
 
-                pDataOUT = opDataOUT2;
+                pDataOUT = opDataOUT;
 
-                return result2;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
 
-                object[] ipDataIN2, opDataOUT2;
-                ipDataIN2 = (object[])pDataIN;
+                ipDataIN = (object[])pDataIN;
 
-                int result2 = com.EjecutarSQL(ipDataIN2, out opDataOUT2, out pStError);
+                result = com.EjecutarSQL(ipDataIN, out opDataOUT, out pStError);
 
-                pDataOUT = opDataOUT2;
+                pDataOUT = opDataOUT;
 
-                return result2;
+                return result;
             }
             catch (Exception e) 
             {
