@@ -107,7 +107,7 @@ namespace KCoPcoenBD
 
             // The service contract takes object[], so a single value is wrapped. For example, an
             // int 5 becomes { 5 } and DBNull becomes { "" }.
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
                 ars = (object[])Params;
             else
             {
